@@ -62,12 +62,12 @@ namespace ZTReportNet
         /// </summary>
         public void Open(string strPath)
         {
+            if (strPath.Length == 0)
+                return;
+
+            this.workbookView.GetLock();
             try
             {
-                if (strPath.Length == 0)
-                    return;
-
-                this.workbookView.GetLock();
                 this.workbookView.ActiveWorkbook = SpreadsheetGear.Factory.GetWorkbook(strPath);
             }
             catch (System.Exception e)
