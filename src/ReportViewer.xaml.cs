@@ -386,7 +386,7 @@ namespace ZTReportNet
         /// </summary>
         private void AddPicture(int nSheetIndex, string filename, IRange range)
         {
-            Image img = Image.FromFile(filename);
+            using Image img = Image.FromFile(filename);
 
             IWorksheetWindowInfo info1 = workbookView.ActiveWorksheetWindowInfo;
 
