@@ -47,17 +47,13 @@ namespace ZTReportNet
 
             strCell = strCell.ToUpper();
 
-            int tLen = strCell.Length;
-            int nPos = 0;
-
-            for (int i = 0; i < tLen; i++)
+            for (int i = 0; i < strCell.Length; i++)
             {
-                // The test matches the characters '0' through '9'. The digits build the row number
-                // in decimal order.
-                if ('/' < strCell[i] && strCell[i] < ':')
+                // The digits build the row number in decimal order.
+                if ('0' <= strCell[i] && strCell[i] <= '9')
                 {
                     int n = strCell[i] - '0';
-                    if (Convert.ToBoolean(point.Y))
+                    if (point.Y != 0)
                     {
                         point.Y *= 10;
                         point.Y += n;
@@ -67,7 +63,7 @@ namespace ZTReportNet
                         point.Y += n;
                     }
                 }
-                else if ('@' < strCell[i] && strCell[i] < '[')
+                else if ('A' <= strCell[i] && strCell[i] <= 'Z')
                 {
                     int n = strCell[i] - 'A';
                     if (n >= 0)
