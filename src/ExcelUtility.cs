@@ -119,9 +119,7 @@ namespace ZTReportNet
         //'A'에서 인덱스값 intColumn 만큼 증가된 문자로 리턴합니다.
         public static char get2Ascii(int intColumn)
         {
-            int ascii = 65;
-            ascii = ascii + intColumn;
-            return (char)ascii;
+            return (char)('A' + intColumn);
         }
 
         /// <summary>
@@ -131,22 +129,17 @@ namespace ZTReportNet
         public static string GetColumnString(int nCell)
         {
             string str = "";
-            int max = 0;
-            long power = 0;
+            long power = getPower(nCell, 0);
 
-            power = getPower(nCell, (long)0);
-            long tmpPower = power - 1;
-            long tmpInter = getInterval(tmpPower);
-
-            // tmpRes is the position among names of the same length, written as fixed-width
+            // offset is the position among names of the same length, written as fixed-width
             // base-26 digits.
-            long tmpRes = (long)(nCell - tmpInter);
+            long offset = nCell - getInterval(power - 1);
 
             for (; power > 0; power--)
             {
-                max = (int)(tmpRes / (long)Math.Pow(26, power - 1));
-                str = str + get2Ascii(max);
-                tmpRes = (long)(tmpRes - ((long)Math.Pow(26, (power - 1)) * max));
+                int digit = (int)(offset / (long)Math.Pow(26, power - 1));
+                str = str + get2Ascii(digit);
+                offset = offset - (long)Math.Pow(26, power - 1) * digit;
             }
 
             return str;
@@ -157,9 +150,7 @@ namespace ZTReportNet
         /// </summary>
         public static string GetCellString(int nColumn, int nRow)
         {
-            string str = string.Format("{0}{1}", GetColumnString(nColumn), nRow);
-
-            return str;
+            return string.Format("{0}{1}", GetColumnString(nColumn), nRow);
         }
     }
 }
