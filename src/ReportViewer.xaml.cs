@@ -167,8 +167,8 @@ namespace ZTReportNet
             this.workbookView.GetLock();
             try
             {
-                SpreadsheetGear.IWorksheetWindowInfo info1 = workbookView.ActiveWorksheetWindowInfo;
-                info1.Zoom = nPos;
+                SpreadsheetGear.IWorksheetWindowInfo windowInfo = workbookView.ActiveWorksheetWindowInfo;
+                windowInfo.Zoom = nPos;
             }
             finally
             {
@@ -202,15 +202,15 @@ namespace ZTReportNet
             this.workbookView.GetLock();
             try
             {
-                SpreadsheetGear.IWorksheetWindowInfo info1 = workbookView.ActiveWorksheetWindowInfo;
+                SpreadsheetGear.IWorksheetWindowInfo windowInfo = workbookView.ActiveWorksheetWindowInfo;
                 // With no range selection, the method returns before it reaches the shape
                 // selection.
-                if (info1.RangeSelection == null)
+                if (windowInfo.RangeSelection == null)
                     return;
 
-                info1.RangeSelection.ClearContents();
+                windowInfo.RangeSelection.ClearContents();
 
-                IShapeRange shapes = info1.ShapeSelection;
+                IShapeRange shapes = windowInfo.ShapeSelection;
                 if (shapes == null)
                     return;
                 shapes.Delete();
@@ -243,8 +243,8 @@ namespace ZTReportNet
                 nSheetIndex = this.workbookView.ActiveWorkbook.ActiveSheet.Index + 1;
                 strSheetName = this.workbookView.ActiveWorkbook.ActiveSheet.Name;
 
-                SpreadsheetGear.IWorksheetWindowInfo info1 = workbookView.ActiveWorksheetWindowInfo;
-                strRange = info1.ActiveCell.Address;
+                SpreadsheetGear.IWorksheetWindowInfo windowInfo = workbookView.ActiveWorksheetWindowInfo;
+                strRange = windowInfo.ActiveCell.Address;
             }
             catch (System.Exception e)
             {
@@ -388,15 +388,15 @@ namespace ZTReportNet
         {
             using Image img = Image.FromFile(filename);
 
-            IWorksheetWindowInfo info1 = workbookView.ActiveWorksheetWindowInfo;
+            IWorksheetWindowInfo windowInfo = workbookView.ActiveWorksheetWindowInfo;
 
             // X is a 0-based column index and Y is the 1-based row number. For example, "B3" gives
             // (1,3).
             System.Drawing.Point ptIndex = ExcelUtility.GetCellIndexPos(range.Address);
 
-            double ptLeft = info1.ColumnToPoints(ptIndex.X);
+            double ptLeft = windowInfo.ColumnToPoints(ptIndex.X);
             // Subtracting 1 turns the 1-based row into the 0-based index that RowToPoints takes.
-            double ptTop = info1.RowToPoints(ptIndex.Y - 1);
+            double ptTop = windowInfo.RowToPoints(ptIndex.Y - 1);
 
             IRange imgRange;
             // For a merged cell, the picture is fitted to the whole merged area rather than to the
@@ -414,7 +414,7 @@ namespace ZTReportNet
             // target area, in points.
             RectangleF rcBound = new RectangleF((float)ptLeft, (float)ptTop, (float)imgRange.Width, (float)imgRange.Height);
 
-            RectangleF rcImage = new RectangleF(0, 0, (float)img.Width, (float)img.Height);
+            RectangleF rcImage = new RectangleF(0, 0, img.Width, img.Height);
             // The picture keeps its aspect ratio and is centred inside the cell area.
             ExcelUtility.FitImage(ref rcImage, rcBound);
 
@@ -431,8 +431,8 @@ namespace ZTReportNet
             this.workbookView.GetLock();
             try
             {
-                IWorksheetWindowInfo info1 = workbookView.ActiveWorksheetWindowInfo;
-                AddPicture(workbookView.ActiveWorksheet.Index, strImagePath, info1.ActiveCell);
+                IWorksheetWindowInfo windowInfo = workbookView.ActiveWorksheetWindowInfo;
+                AddPicture(workbookView.ActiveWorksheet.Index, strImagePath, windowInfo.ActiveCell);
             }
             catch (System.Exception e)
             {
