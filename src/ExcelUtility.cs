@@ -137,9 +137,10 @@ namespace ZTReportNet
 
             for (; power > 0; power--)
             {
-                int digit = (int)(offset / (long)Math.Pow(26, power - 1));
+                long place = (long)Math.Pow(26, power - 1);
+                int digit = (int)(offset / place);
                 str = str + get2Ascii(digit);
-                offset = offset - (long)Math.Pow(26, power - 1) * digit;
+                offset = offset - place * digit;
             }
 
             return str;
